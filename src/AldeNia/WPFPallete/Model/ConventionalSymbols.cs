@@ -1,0 +1,6 @@
+namespace AldeNia.WPFPallete.Model
+{
+    class ConventionalSymbols
+    {
+    }
+}

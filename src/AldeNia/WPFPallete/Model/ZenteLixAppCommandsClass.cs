@@ -1,0 +1,13 @@
+using static GaldeRex.File;
+
+namespace AldeNia.WPFPallete.Model
+{
+   public class ZenteLixAppCommandsClass
+    {
+        public int Id { get; set; }
+        public string ComandTitle { get; set; }
+        public string CommandString { get; set; }
+
+
+    }
+}
