@@ -1,13 +1,8 @@
 using System; // для Guid
-using Common.Runtime;
 using System.Windows;
 using HostMgd.Windows; // для Palette
+using Window = HostMgd.Windows.Window;
 using Teigha.Runtime; // для CommandMethod
-using Mist.PointClouds.Spatial;
-using Mist.PointClouds.Tools;
-using Mist.PointClouds.Geometry;
-using Mist.PointClouds.Rendering;
-using Mist.PointClouds.DataSource;
 using Teigha.Geometry;
 using Microsoft.EntityFrameworkCore;
 using AldeNia.WPFPallete.Data;

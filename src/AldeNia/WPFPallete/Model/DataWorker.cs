@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using static GaldeRex.RM;
-using static GaldeRex.DataWorker;
 using AldeNia.WPFPallete.Data;
 using AldeNia.WPFPallete.Model.GeTRaModel;
 using Teigha.Colors;
@@ -11,6 +10,7 @@ using HostMgd.Windows;
 using Application = HostMgd.ApplicationServices.Application;
 using System.Windows.Forms;
 using TextStyle = AldeNia.WPFPallete.Model.GeTRaModel.TextStyle;
+using ApplicationContext = AldeNia.WPFPallete.Data.ApplicationContext;
 
 namespace AldeNia.WPFPallete.Model
 {

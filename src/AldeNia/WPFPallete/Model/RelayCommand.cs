@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-using static GaldeRex.File;
 
 namespace AldeNia.WPFPallete.Model
 {

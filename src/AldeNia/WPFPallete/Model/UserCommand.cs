@@ -1,4 +1,3 @@
-using static GaldeRex.File;
 
 namespace AldeNia.WPFPallete.Model
 {
