@@ -833,7 +833,7 @@ namespace AldeNia.WPFPallete.ViewModel
                 if (SelectedTabItem.Name == "UserCommandsTab" 
                     && SelectedUserCommand != null)
                 {
-                    cmdError = DataWorker.DeleteUserCommand(SelectedUserCommand);
+                    cmdError = DataWorker.EnterUserCommand(SelectedUserCommand);
                     Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(cmdError);
                     SetNullPropertiesValue();
                 }
