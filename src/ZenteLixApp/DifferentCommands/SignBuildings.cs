@@ -76,8 +76,10 @@ namespace AldeNia.DifferentCommands
         {
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
             RM.LayerAdd(new LayerTableRecord(), layerName, tr, (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite));
-            ObjectId textStyleId = RM.TextStyleAddId((TextStyleTable)tr.GetObject(db.TextStyleTableId, OpenMode.ForWrite),
-                textStyleName, tr, new TextStyleTableRecord());
+            //стиль, которого нет в чертеже, добавляется (и попадает в список стилей палитры)
+            TextStyleTable textStyleTable = (TextStyleTable)tr.GetObject(db.TextStyleTableId, OpenMode.ForWrite);
+            ObjectId textStyleId = textStyleTable.Has(textStyleName) ? textStyleTable[textStyleName]
+                : RM.TextStyleAddId(textStyleTable, textStyleName, tr, new TextStyleTableRecord());
 
             Entity label;
             if (type == "MTEXT")
