@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-
 namespace AldeNia.WPFPallete.Model
 {
     public class RelayCommand : ICommand

@@ -1,4 +1,3 @@
-
 namespace AldeNia.WPFPallete.Model
 {
     public class UserCommand
