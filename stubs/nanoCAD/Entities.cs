@@ -163,14 +163,7 @@ namespace Teigha.DatabaseServices
         }
 
         /// <summary>The area of the polygon of its vertices (an open curve counts as closed).</summary>
-        public double Area
-        {
-            get
-            {
-                var p = Enumerable.Range(0, (int)Math.Ceiling(EndParam) + (Closed ? 0 : 1)).Select(i => GetPointAtParameter(i)).ToList();
-                return Math.Abs(Enumerable.Range(0, p.Count).Sum(i => p[i].X * p[(i + 1) % p.Count].Y - p[(i + 1) % p.Count].X * p[i].Y)) / 2;
-            }
-        }
+        public double Area => Math.Abs(Region.SignedArea(Vertices.Select(p => new Point2d(p.X, p.Y)).ToList()));
 
         internal IEnumerable<Point3d> Vertices => Enumerable.Range(0, (int)Math.Ceiling(EndParam) + (Closed ? 0 : 1)).Select(i => GetPointAtParameter(i));
         internal override IEnumerable<Point3d> Outline => Vertices;
@@ -254,8 +247,9 @@ namespace Teigha.DatabaseServices
         Region(List<Point2d> polygon) { this.polygon = polygon; }
 
         public bool IsNull => polygon.Count < 3;
-        public double Area => IsNull ? 0 : Math.Abs(Enumerable.Range(0, polygon.Count).Sum(i =>
-            polygon[i].X * polygon[(i + 1) % polygon.Count].Y - polygon[(i + 1) % polygon.Count].X * polygon[i].Y)) / 2;
+        public double Area => IsNull ? 0 : Math.Abs(SignedArea(polygon));
+        internal static double SignedArea(List<Point2d> p) =>
+            Enumerable.Range(0, p.Count).Sum(i => p[i].X * p[(i + 1) % p.Count].Y - p[(i + 1) % p.Count].X * p[i].Y) / 2;
         internal override IEnumerable<Point3d> Outline => polygon.Select(p => new Point3d(p.X, p.Y, 0));
 
         /// <summary>One region for each closed polyline among the curves.</summary>
@@ -272,7 +266,7 @@ namespace Teigha.DatabaseServices
         {
             if (operation != BooleanOperationType.BoolIntersect) throw new NotSupportedException(operation.ToString());
             var clip = otherRegion.polygon;
-            double orientation = Math.Sign(Enumerable.Range(0, clip.Count).Sum(i => clip[i].X * clip[(i + 1) % clip.Count].Y - clip[(i + 1) % clip.Count].X * clip[i].Y));
+            double orientation = Math.Sign(SignedArea(clip));
             var result = polygon;
             for (int i = 0; i < clip.Count && result.Count > 0; i++)
             {
