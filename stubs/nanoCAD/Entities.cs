@@ -146,14 +146,21 @@ namespace Teigha.DatabaseServices
         }
     }
 
+    /// <summary>A curve through its vertices by straight segments; parameter i is vertex i.</summary>
     public abstract class Curve : Entity
     {
         public virtual bool Closed { get; set; }
-        public abstract double EndParam { get; }
-        public abstract Point3d GetPointAtParameter(double value);
+        internal abstract IReadOnlyList<Point3d> Points { get; }
 
-        public Point3d GetClosestPointTo(Point3d givenPoint, bool extend) =>
-            Segments.Select(s => s.ClosestPoint(givenPoint)).OrderBy(p => p.DistanceTo(givenPoint)).First();
+        public double EndParam => Math.Max(0, Closed ? Points.Count : Points.Count - 1);
+        public Point3d GetPointAtParameter(double value)
+        {
+            int i = Math.Min((int)Math.Floor(value), Math.Max(0, (int)EndParam - 1));
+            var a = Points[i % Points.Count];
+            return a + (Points[(i + 1) % Points.Count] - a) * (value - i);
+        }
+
+        public Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => LineSegment3d.Closest(Segments, givenPoint);
 
         /// <summary>The direction of the segment that the point lies on (the nearest one).</summary>
         public Vector3d GetFirstDerivative(Point3d point)
@@ -163,10 +170,11 @@ namespace Teigha.DatabaseServices
         }
 
         /// <summary>The area of the polygon of its vertices (an open curve counts as closed).</summary>
-        public double Area => Math.Abs(Region.SignedArea(Vertices.Select(p => new Point2d(p.X, p.Y)).ToList()));
+        public double Area => Math.Abs(Region.SignedArea(Points.Select(p => new Point2d(p.X, p.Y)).ToList()));
 
-        internal IEnumerable<Point3d> Vertices => Enumerable.Range(0, (int)Math.Ceiling(EndParam) + (Closed ? 0 : 1)).Select(i => GetPointAtParameter(i));
-        internal override IEnumerable<Point3d> Outline => Vertices;
+        internal override IEnumerable<LineSegment3d> Segments =>
+            Enumerable.Range(0, (int)EndParam).Select(i => new LineSegment3d(Points[i], Points[(i + 1) % Points.Count]));
+        internal override IEnumerable<Point3d> Outline => Points;
     }
 
     /// <summary>A lightweight polyline; segments are straight (bulges are kept, not drawn).</summary>
@@ -183,21 +191,8 @@ namespace Teigha.DatabaseServices
             bulges.Insert(index, bulge);
         }
         public Point2d GetPoint2dAt(int index) => points[index];
-        public Point3d GetPoint3dAt(int index) => new Point3d(points[index].X, points[index].Y, 0);
         public LineSegment2d GetLineSegment2dAt(int index) => new LineSegment2d(points[index], points[(index + 1) % points.Count]);
-
-        public override double EndParam => Math.Max(0, Closed ? points.Count : points.Count - 1);
-        public override Point3d GetPointAtParameter(double value)
-        {
-            int i = Math.Min((int)Math.Floor(value), Math.Max(0, (int)EndParam - 1));
-            var a = GetPoint3dAt(i % points.Count);
-            var b = GetPoint3dAt((i + 1) % points.Count);
-            return a + (b - a) * (value - i);
-        }
-
-        internal override IEnumerable<LineSegment3d> Segments =>
-            Enumerable.Range(0, (int)EndParam).Select(i => new LineSegment3d(GetPoint3dAt(i), GetPoint3dAt((i + 1) % points.Count)));
-        internal override IEnumerable<Point3d> Outline => points.Select((p, i) => GetPoint3dAt(i));
+        internal override IReadOnlyList<Point3d> Points => points.Select(p => new Point3d(p.X, p.Y, 0)).ToList();
 
         public Curve3d GetGeCurve() => new Curve3d(Segments.ToList());
     }
@@ -213,15 +208,7 @@ namespace Teigha.DatabaseServices
         readonly List<Point3d> points = new List<Point3d>();
         public Polyline3d() { }
         public Polyline3d(Poly3dType type, Point3dCollection vertices, bool closed) { points.AddRange(vertices); Closed = closed; }
-        public override double EndParam => Math.Max(0, Closed ? points.Count : points.Count - 1);
-        public override Point3d GetPointAtParameter(double value)
-        {
-            int i = Math.Min((int)Math.Floor(value), Math.Max(0, (int)EndParam - 1));
-            var a = points[i % points.Count];
-            return a + (points[(i + 1) % points.Count] - a) * (value - i);
-        }
-        internal override IEnumerable<LineSegment3d> Segments =>
-            Enumerable.Range(0, (int)EndParam).Select(i => new LineSegment3d(points[i], points[(i + 1) % points.Count]));
+        internal override IReadOnlyList<Point3d> Points => points;
     }
 
     public class Mline : Entity
@@ -234,8 +221,7 @@ namespace Teigha.DatabaseServices
         public void AppendSegment(Point3d newVertex) => vertices.Add(newVertex);
         internal override IEnumerable<LineSegment3d> Segments =>
             Enumerable.Range(0, IsClosed ? vertices.Count : vertices.Count - 1).Select(i => new LineSegment3d(vertices[i], vertices[(i + 1) % vertices.Count]));
-        public Point3d GetClosestPointTo(Point3d givenPoint, bool extend, bool excludeCaps) =>
-            Segments.Select(s => s.ClosestPoint(givenPoint)).OrderBy(p => p.DistanceTo(givenPoint)).First();
+        public Point3d GetClosestPointTo(Point3d givenPoint, bool extend, bool excludeCaps) => LineSegment3d.Closest(Segments, givenPoint);
         internal override IEnumerable<Point3d> Outline => vertices;
     }
 

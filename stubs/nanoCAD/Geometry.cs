@@ -156,6 +156,9 @@ namespace Teigha.Geometry
         public LineSegment3d(Point3d start, Point3d end) { StartPoint = start; EndPoint = end; }
         public Point3d MidPoint => StartPoint + (EndPoint - StartPoint) * 0.5;
 
+        internal static Point3d Closest(IEnumerable<LineSegment3d> segments, Point3d p) =>
+            segments.Select(s => s.ClosestPoint(p)).OrderBy(q => q.DistanceTo(p)).First();
+
         internal Point3d ClosestPoint(Point3d p)
         {
             var d = EndPoint - StartPoint;
@@ -181,8 +184,7 @@ namespace Teigha.Geometry
         readonly List<LineSegment3d> segments;
         internal Curve3d(List<LineSegment3d> segments) { this.segments = segments; }
 
-        public PointOnCurve3d GetClosestPointTo(Point3d p) =>
-            new PointOnCurve3d(segments.Select(s => s.ClosestPoint(p)).OrderBy(q => q.DistanceTo(p)).First());
+        public PointOnCurve3d GetClosestPointTo(Point3d p) => new PointOnCurve3d(LineSegment3d.Closest(segments, p));
 
         public bool IsOn(Point3d p) => segments.Any(s => s.ClosestPoint(p).DistanceTo(p) < 1e-10);
     }
