@@ -42,11 +42,13 @@ namespace ZenteLixApp.Tests
             var edited = DataWorker.GetAllUserCommands().Single(c => c.Id == circle.Id);
             Assert.Equal(("Окружность", "_CIRCLE"), (edited.ComandTitle, edited.CommandString));
 
-            DataWorker.EnterUserCommand(edited);
+            Assert.Equal("Команда Окружность запущена\n", DataWorker.EnterUserCommand(edited));
             Assert.Equal("_CIRCLE\n", Host.Queue.Single());
 
             Assert.Equal("Команда Окружность удалена\n", DataWorker.DeleteUserCommand(edited));
             Assert.Equal("Команда не существует\n", DataWorker.DeleteUserCommand(edited));
+            Assert.Equal("Команда не существует\n", DataWorker.EnterUserCommand(edited));
+            Assert.Single(Host.Queue);
             Assert.Equal(12, DataWorker.GetAllUserCommands().Count);
         }
 

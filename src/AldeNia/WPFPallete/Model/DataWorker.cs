@@ -240,6 +240,7 @@ namespace AldeNia.WPFPallete.Model
                 if (db.UserCommandsSet.Any<UserCommand>(el => el == userCommand))
                 {
                     HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument.SendStringToExecute(userCommand.CommandString + "\n", false, false, true);
+                    resultingString = "Команда " + userCommand.ComandTitle + " запущена" + "\n";
                 }
             }
 
