@@ -3027,6 +3027,13 @@ namespace GaldeRex
         {
             HostMgd.ApplicationServices.Application.DocumentManager.DocumentActivated +=
                 new HostMgd.ApplicationServices.DocumentCollectionEventHandler(DcDocumentActivated);
+            Database db = HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                (tr.GetObject(db.TextStyleTableId, OpenMode.ForRead) as TextStyleTable).Modified += new EventHandler(TextTableMod);
+                (tr.GetObject(db.LinetypeTableId, OpenMode.ForRead) as LinetypeTable).Modified += new EventHandler(LinetypeTableMod);
+                (tr.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable).Modified += new EventHandler(LayerTableMod);
+            }
             
         }
 

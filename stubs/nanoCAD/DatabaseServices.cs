@@ -70,6 +70,8 @@ namespace Teigha.DatabaseServices
         internal abstract RXClass Class { get; }
         public ObjectId ObjectId { get; internal set; }
         public Database Database { get; internal set; }
+        public event EventHandler Modified;
+        internal void RaiseModified() => Modified?.Invoke(this, EventArgs.Empty);
         public void Dispose() { }
     }
 
@@ -125,7 +127,9 @@ namespace Teigha.DatabaseServices
         {
             if (string.IsNullOrEmpty(record.Name) || Has(record.Name)) throw new ArgumentException("eInvalidInput or eDuplicateRecordName: " + record.Name);
             records.Add(record);
-            return Database.Register(record);
+            var id = Database.Register(record);
+            RaiseModified();
+            return id;
         }
 
         public IEnumerator<ObjectId> GetEnumerator() => records.Select(r => r.ObjectId).ToList().GetEnumerator();
