@@ -98,7 +98,7 @@ namespace GaldeRex
             bPTopRight = new Point3d(topRightP.X + dxPointMark, topRightP.Y + dyPointMark, 0);
 
             Point3d mLPCm = midLPC.TransformBy(mx0);
-            bPMidLeft = new Point3d(midLPC.X + dxPointMark, midLPC.Y, 0);
+            bPMidLeft = new Point3d(midLPC.X - dxPointMark, midLPC.Y, 0);
 
             Point3d mRPCm = midRPC.TransformBy(mx0);
             bPMidRight = new Point3d(midRPC.X + dxPointMark, midRPC.Y, 0);
@@ -583,7 +583,7 @@ namespace GaldeRex
                 PromptEntityResult polyExample = null;
                 var casePoly = AldeNia.WPFPallete.Model.DataWorker.GetCasePoly();
                 string bfcColorName = "";
-                Polyline polyline = new Polyline();
+                Curve polyline = new Polyline();
                     
                 GetSomePolyline("\nВыберите полилинию - пример контура футляра.", out polyExample);
                 if (polyExample.Status != PromptStatus.OK)
@@ -601,7 +601,7 @@ namespace GaldeRex
                 }
                 else
                 {
-                    polyline = polyExample.ObjectId.GetObject(OpenMode.ForRead) as Polyline;
+                    polyline = polyExample.ObjectId.GetObject(OpenMode.ForRead) as Curve;
                     casePoly.Layer = polyline.Layer;
                     casePoly.Linetype = polyline.Linetype;
                     casePoly.LineWeight = Math.Round((double)((int)polyline.LineWeight)/100,2).ToString("0.00");
@@ -1572,7 +1572,7 @@ namespace GaldeRex
             baseObjectRegion.BooleanOperation(BooleanOperationType.BoolIntersect, objectToIntersectionsCheckRegion);
             double areaTwo = baseObjectRegion.Area;
 
-            if (objectToIntersectionsCheckRegion.IsNull)
+            if (areaTwo > 0)
             {
                 intersection = true;
                 return intersection;
@@ -2607,10 +2607,10 @@ namespace GaldeRex
 
             if (id.ObjectClass.DxfName == "POLYLINE" || id.ObjectClass.DxfName == "LWPOLYLINE")
             {
-                Polyline curve = id.GetObject(OpenMode.ForWrite) as Polyline;
-                for (int i = 0; i < curve.NumberOfVertices; i++)
+                Curve curve = id.GetObject(OpenMode.ForWrite) as Curve;
+                for (int i = 0; i < curve.EndParam + (curve.Closed ? 0 : 1); i++)
                 {
-                    p2dCol.Add(curve.GetPoint2dAt(i));
+                    p2dCol.Add(new Point2d(curve.GetPointAtParameter(i).X, curve.GetPointAtParameter(i).Y));
                 }
                 for (int i = 0; i < p2dCol.Count; i++)
                 {

@@ -197,9 +197,11 @@ namespace Teigha.DatabaseServices
         public Curve3d GetGeCurve() => new Curve3d(Segments.ToList());
     }
 
-    public class Polyline2d : Polyline
+    /// <summary>A heavy 2D polyline: a curve beside Polyline, not one of them; its vertices are not kept.</summary>
+    public class Polyline2d : Curve
     {
         internal override RXClass Class => new RXClass("POLYLINE", "AcDb2dPolyline");
+        internal override IReadOnlyList<Point3d> Points { get; } = new List<Point3d>();
     }
 
     public class Polyline3d : Curve

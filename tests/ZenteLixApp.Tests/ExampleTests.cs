@@ -93,6 +93,11 @@ namespace ZenteLixApp.Tests
             Assert.Equal(("Футляры", "ByLayer", "0.35", 0.5, "Зелёный"), (casePoly.Layer, casePoly.Linetype, casePoly.LineWeight, casePoly.LinetypeScale, casePoly.Color.Name));
             Assert.Equal(("MTEXT", "Подписи", 0.8, true, 1.25, false), (caseSpec.Type, caseSpec.Layer, caseSpec.Height, caseSpec.BackgroundFill, caseSpec.BackgroundScaleFactor, caseSpec.UseBackgroundColor));
             Assert.Equal("Жёлтый", caseSpec.BackgroundFillColor.Name);
+
+            Console.SetIn(new StringReader(TestHost.Add(new Polyline2d { Layer = "Трубы", LinetypeScale = 2 }) + "\n"));
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+                RM.ChooseCasePolyExample(tr);
+            Assert.Equal(("Трубы", 2.0), (DataWorker.GetCasePoly().Layer, DataWorker.GetCasePoly().LinetypeScale));
         }
 
         internal static Polyline Square(double x, double y, double side)

@@ -40,6 +40,11 @@ namespace ZenteLixApp.Tests
             Assert.Equal(0, RM.intersectWithSomethingCheck(mark.ObjectId, new Point3d(5, -0.5, 0), 0, notHatch));
             Assert.Equal(10, RM.intersectWithSomethingCheck(mark.ObjectId, new Point3d(5, 3, 0), 0.3, notHatch));
             Assert.Equal((new Point3d(5, 3, 0), 0.3), (mark.Position, mark.Rotation));
+
+            // a turned text whose box reaches into the mark's frame, while the text itself stays clear of it
+            TestHost.Add(new DBText { TextString = "7", Height = 1, Position = new Point3d(8.8, 2, 0), Rotation = Math.PI / 4 });
+            Assert.Equal(10, RM.intersectWithSomethingCheck(mark.ObjectId, new Point3d(5, 3, 0), 0, notHatch));
+            Assert.Equal(0, RM.intersectWithSomethingCheck(mark.ObjectId, new Point3d(5.5, 2.5, 0), 0, notHatch));
         }
 
         [Fact]
@@ -49,9 +54,10 @@ namespace ZenteLixApp.Tests
             var mark = new DBText { TextString = "12.5", Height = 1, Position = new Point3d(10, 10, 0) };
             TestHost.Add(mark);
             RM.RamMtext(mark.ObjectId, 0.5, 0.5, out _, out _, out Point3d topLeft, out Point3d topRight, out _, out _,
-                out Point3d bottomRight, out Point3d bottomLeft, out _, out _, out _, out _, out _, out _, out _, out double height, out double width);
+                out Point3d bottomRight, out Point3d bottomLeft, out _, out _, out _, out Point3d midLeftForPoint, out _, out _, out _, out double height, out double width);
             Assert.Equal(1.1, height, 9);
             Assert.Equal(4 * 0.8 * 1.04, width, 9); // the stand-in's text is 0.8 of its height a character
+            AssertPoint(10 - 0.67, 10 + height / 2, midLeftForPoint); // left of the text, by the offset and the text's 0.17
 
             Point3d Attempt(int attempt)
             {
@@ -82,6 +88,12 @@ namespace ZenteLixApp.Tests
             Assert.Equal(10, go);
             Assert.Equal(Math.PI / 4, mark.Rotation, 9);
             AssertPoint(5, 5 + Math.Sqrt(0.5), mark.Position); // half a unit along the line and half a unit off it
+
+            var heavy = new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection { new Point3d(0, 0, 1), new Point3d(5, 0, 1), new Point3d(5.05, 0, 1), new Point3d(10, 0, 1) }, false);
+            TestHost.Add(heavy);
+            var corrected = RM.correctedPolyline(heavy.ObjectId); // the vertex too close to the next one is dropped
+            Assert.Equal(3, corrected.NumberOfVertices);
+            Assert.Equal((5.05, 10.0), (corrected.GetPoint2dAt(1).X, corrected.GetPoint2dAt(2).X));
         }
 
         [Fact]

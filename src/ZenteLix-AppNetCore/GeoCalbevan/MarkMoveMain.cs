@@ -910,7 +910,7 @@ namespace AldeNia.GeoCalbevan
 
 													//атрибутируем минимальное число из списка кривых
 													//Ищем - находим id кривой с минимальном важным расстоянием до кривой
-													int mLineIndexFromCurvesList = lineDistance.IndexOf(curvesDistanceFromCenterPoint.Min());
+													int mLineIndexFromCurvesList = lineDistance.IndexOf(lineDistance.Min());
 													if (mLineIndexFromCurvesList <= 0)
 													{
 														mLineIndexFromCurvesList *= -1;
@@ -921,7 +921,8 @@ namespace AldeNia.GeoCalbevan
 
 													//удаляем найденные и вытягиваем оставшиеся
 													lineVertices.RemoveAt(mLineIndexFromCurvesList);
-													mLineIndexFromCurvesList = lineDistance.IndexOf(curvesDistanceFromCenterPoint.Min());
+													lineDistance.RemoveAt(mLineIndexFromCurvesList);
+													mLineIndexFromCurvesList = lineDistance.IndexOf(lineDistance.Min());
 													if (mLineIndexFromCurvesList <= 0)
 													{
 														mLineIndexFromCurvesList *= -1;
@@ -1237,7 +1238,6 @@ namespace AldeNia.GeoCalbevan
 							//вызывающим метод DispatchMessage Win32. Поэтому метод PreFilterMessage должен обеспечивать обработку сообщений Windows,  на которые следует отреагировать
 							//до того, как их смогут обработать элементы управления в приложении.
 							System.Windows.Forms.Application.RemoveMessageFilter(filter);
-							acTrans.Commit();
 							break;
 						}
 
