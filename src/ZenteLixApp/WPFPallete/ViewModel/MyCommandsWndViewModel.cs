@@ -838,7 +838,6 @@ namespace AldeNia.WPFPallete.ViewModel
                     SetNullPropertiesValue();
                 }
 
-                DataWorker.EnterUserCommand(SelectedUserCommand);
                 var basicViewModel = new BasicViewModel();
             });
 
@@ -847,6 +846,7 @@ namespace AldeNia.WPFPallete.ViewModel
             {
                 PointBlockNameList = new ObservableCollection<string>();
                 PointBlockNameList = RM.TakeAllBlockReferencesNames();
+                NotifyPropertyChanged("PointBlockNameList");
             });
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System;
+using System.Globalization;
 
 namespace AldeNia.WPFPallete.View
 {
@@ -43,7 +44,7 @@ namespace AldeNia.WPFPallete.View
         {
             TextBox t = sender as TextBox;
             string only_double_value = Regex.Replace(t.Text, @"[^\d.]", "");
-            if (Double.TryParse(only_double_value,out double result)) 
+            if (Double.TryParse(only_double_value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result)) 
             { 
                 t.Text = only_double_value;
             } 
@@ -61,7 +62,7 @@ namespace AldeNia.WPFPallete.View
         {
             TextBox t = sender as TextBox;
             string only_double_value = Regex.Replace(t.Text, @"[^\d.]", "");
-            if (Double.TryParse(only_double_value, out double result))
+            if (Double.TryParse(only_double_value, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
             {
                 if(result >= 1)
                 { 

@@ -16,6 +16,10 @@ namespace AldeNia.WPFPallete.ViewModel
                 return _editUserCommandTitleCmd ?? new RelayCommand(obj =>
                 {
                     Window window = obj as Window;
+                    if (BasicViewModel.ComandTitle == null || BasicViewModel.ComandTitle.Replace(" ", "").Length == 0)
+                    { SetRedBlockControl(window, "CommandTitleEditTextBox"); return; }
+                    if (BasicViewModel.CommandString == null || BasicViewModel.CommandString.Replace(" ", "").Length == 0)
+                    { SetRedBlockControl(window, "CommandStringEditTextBox"); return; }
                     if(BasicViewModel.SelectedUserCommand != null)
                     { 
                     DataWorker.EditUserCommand(BasicViewModel.SelectedUserCommand, BasicViewModel.ComandTitle, BasicViewModel.CommandString);
@@ -24,14 +28,6 @@ namespace AldeNia.WPFPallete.ViewModel
                     myCommandsWndViewModel.AllUserCommands = DataWorker.GetAllUserCommands();
                     SetNullPropertiesValue();
                     window.Close();
-                    }
-                    else
-                    {
-                        if (BasicViewModel.ComandTitle == null || BasicViewModel.ComandTitle.Replace(" ", "").Length == 0)
-                        { SetRedBlockControl(window, "ComandTitleTextBox"); return; }
-                        if (BasicViewModel.CommandString == null || BasicViewModel.CommandString.Replace(" ", "").Length == 0)
-                        { SetRedBlockControl(window, "CommandStringTextBox"); return; }
-
                     }
                 });
             }
