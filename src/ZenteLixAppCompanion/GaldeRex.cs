@@ -2610,7 +2610,8 @@ namespace GaldeRex
                 Curve curve = id.GetObject(OpenMode.ForWrite) as Curve;
                 for (int i = 0; i < curve.EndParam + (curve.Closed ? 0 : 1); i++)
                 {
-                    p2dCol.Add(new Point2d(curve.GetPointAtParameter(i).X, curve.GetPointAtParameter(i).Y));
+                    Point3d vertex = curve.GetPointAtParameter(i);
+                    p2dCol.Add(new Point2d(vertex.X, vertex.Y));
                 }
                 for (int i = 0; i < p2dCol.Count; i++)
                 {
