@@ -14,15 +14,14 @@ namespace AldeNia.WPFPallete
             if (!palleteWasOpening)
             {// Подписываемся на событие "Действие завершено", далее в коде. (событие включается, делая что-то в автокаде)
                 Document acDoc = Application.DocumentManager.MdiActiveDocument;
-                Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-                acDoc.Editor.EnteringQuiescentState += acDoc_ImpliedSelectionChanged;
+                acDoc.Editor.EnteringQuiescentState += acDoc_EnteringQuiescentState;
             }
         }
         public void Terminate()
         {
 
         }
-        private void acDoc_ImpliedSelectionChanged(object sender, EventArgs e)
+        private void acDoc_EnteringQuiescentState(object sender, EventArgs e)
         {
             if (!palleteWasOpening)
             {
@@ -31,7 +30,7 @@ namespace AldeNia.WPFPallete
                 Application.DocumentManager.MdiActiveDocument.SendStringToExecute("МоиКоманды" + "\n", false, false, true);
                 ed.WriteMessage("Панель приложения ГеоТопоРАпп загружена");
                 palleteWasOpening = true;
-                acDoc.Editor.EnteringQuiescentState -= acDoc_ImpliedSelectionChanged;
+                acDoc.Editor.EnteringQuiescentState -= acDoc_EnteringQuiescentState;
             }
         }
         public static void Event_Application_Idle(System.Object sender, System.EventArgs e)

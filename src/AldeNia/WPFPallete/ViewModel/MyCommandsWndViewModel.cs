@@ -85,7 +85,7 @@ namespace AldeNia.WPFPallete.ViewModel
 
         private double _caseSpecBackgroundScaleFactor = DataWorker.GetCaseSpec().BackgroundScaleFactor;
 
-        private double _сasePolyLinetypeScale = DataWorker.GetCasePoly().LinetypeScale;
+        private double _casePolyLinetypeScale = DataWorker.GetCasePoly().LinetypeScale;
 
         private string _casePolyLinetype = DataWorker.GetCasePoly().Linetype;
 
@@ -523,13 +523,13 @@ namespace AldeNia.WPFPallete.ViewModel
 
         public double CasePolyLinetypeScale
         {
-            get => _сasePolyLinetypeScale;
+            get => _casePolyLinetypeScale;
             set
             {
-                _сasePolyLinetypeScale = value;
+                _casePolyLinetypeScale = value;
                 using var db = new ApplicationContext();
                 var cpcltp = DataWorker.GetCasePoly();
-                cpcltp.LinetypeScale = _сasePolyLinetypeScale;
+                cpcltp.LinetypeScale = _casePolyLinetypeScale;
                 db.CasePolysSet.Update(cpcltp);
                 db.SaveChanges();
                 NotifyPropertyChanged("CasePolyLinetypeScale");
@@ -1027,11 +1027,11 @@ namespace AldeNia.WPFPallete.ViewModel
             });
         private CadColor _markColor = DataWorker.GetCadColorById(2);
         private CadColor _pointColor = DataWorker.GetCadColorById(3);
-        private CadColor _bBuildingSpecificationsColor = DataWorker.GetCadColorById(5);
+        private CadColor _buildingSpecificationsColor = DataWorker.GetCadColorById(5);
         private CadColor _buildDescriptionsColor = DataWorker.GetCadColorById(4);
         private CadColor _buildNumbersColor = DataWorker.GetCadColorById(6);
         private CadColor _casePolyColor = DataWorker.GetCadColorById(7);
-        private CadColor _caseSpeColor = DataWorker.GetCadColorById(8);
+        private CadColor _caseSpecColor = DataWorker.GetCadColorById(8);
         private CadColor _caseSpecBackgroundFillColor = DataWorker.GetCadColorById(9);
 
         public CadColor MarkColor
@@ -1056,10 +1056,10 @@ namespace AldeNia.WPFPallete.ViewModel
 
         public CadColor BuildingSpecificationsColor
         {
-            get => _bBuildingSpecificationsColor;
+            get => _buildingSpecificationsColor;
             set
             {
-                _bBuildingSpecificationsColor = value;
+                _buildingSpecificationsColor = value;
                 NotifyPropertyChanged("BuildingSpecificationsColor");
             }
         }
@@ -1096,10 +1096,10 @@ namespace AldeNia.WPFPallete.ViewModel
 
         public CadColor CaseSpecColor
         {
-            get => _caseSpeColor;
+            get => _caseSpecColor;
             set
             {
-                _caseSpeColor = value;
+                _caseSpecColor = value;
                 NotifyPropertyChanged("CaseSpecColor");
             }
         }
