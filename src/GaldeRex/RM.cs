@@ -340,7 +340,7 @@ namespace GaldeRex
             {
                 if ((m.Msg == WM_KEYDOWN || m.Msg == WM_KEYUP))
                 {
-                    if ((((Int32)m.WParam) & 0xFFFF) == 0x1B) // вернуть true если ESC
+                    if ((((Int32)m.WParam) & 0xFFFF) == (int)System.Windows.Forms.Keys.Escape) // вернуть true если ESC
                     {
                         bCanceled = true;
                         return true;
@@ -2927,8 +2927,7 @@ namespace GaldeRex
         //список имён блоков, присутствующих в чертеже, без повторов
         public static ObservableCollection<string> TakeAllBlockReferencesNames()
         {
-            DocumentCollection Document0 = HostMgd.ApplicationServices.Application.DocumentManager;
-            var Document = Document0.MdiActiveDocument;
+            var Document = HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             var Database = Document.Database;
 
 
@@ -3040,20 +3039,17 @@ namespace GaldeRex
 
         private static void TextTableMod(object sender, EventArgs e)
         {
-            Database db = HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
             AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel mcwvm = new AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel();
             mcwvm.UpdateAllTextStyleNamesList();
         } 
         private static void LinetypeTableMod(object sender, EventArgs e)
         {
-            Database db = HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
             AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel mcwvm = new AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel();
             mcwvm.UpdateAllLinetypesList();
         }
         
             private static void LayerTableMod(object sender, EventArgs e)
         {
-            Database db = HostMgd.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
             AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel mcwvm = new AldeNia.WPFPallete.ViewModel.MyCommandsWndViewModel();
             mcwvm.UpdateAllLayersList();
         }

@@ -229,7 +229,6 @@ namespace AldeNia.GeoCalbevan
 			for (int obj = 0; obj < idCollection.Count; obj++)
 			{
 				//атрибуция свойств по номеру из коллекции с использованием транзакций
-				Teigha.DatabaseServices.ObjectId markSecondId = new Teigha.DatabaseServices.ObjectId();
 				Teigha.Geometry.Point3d XYofMarkPoint = new Teigha.Geometry.Point3d(0,0,0);
 
 				markId = idCollection[obj];

@@ -33,7 +33,6 @@ namespace AldeNia.WPFPallete.View
             if (BasicViewModel.SelectedUserCommand != null && listViewItem.IsFocused)
             {
                 DataWorker.EnterUserCommand(BasicViewModel.SelectedUserCommand);
-                new BasicViewModel();
             }
 
         }

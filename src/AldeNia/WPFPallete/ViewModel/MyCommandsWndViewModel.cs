@@ -837,14 +837,11 @@ namespace AldeNia.WPFPallete.ViewModel
                     Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(cmdError);
                     SetNullPropertiesValue();
                 }
-
-                var basicViewModel = new BasicViewModel();
             });
 
         public RelayCommand TakeAllBlockReferencesNamesCommand =>
             _takeAllBlockReferencesNamesCommand ?? new RelayCommand(obj =>
             {
-                PointBlockNameList = new ObservableCollection<string>();
                 PointBlockNameList = RM.TakeAllBlockReferencesNames();
                 NotifyPropertyChanged("PointBlockNameList");
             });
@@ -996,13 +993,12 @@ namespace AldeNia.WPFPallete.ViewModel
             {
                 if (_colorString != value)
                 {
-                    string column = value;
                     if (!_showingColorDlg && value.Contains("Выберите"))
                     {
                         _showingColorDlg = true;
                     }
                     _showingColorDlg = false;
-                    _colorString = column;
+                    _colorString = value;
                     NotifyPropertyChanged("ColorString");
                 }
             }

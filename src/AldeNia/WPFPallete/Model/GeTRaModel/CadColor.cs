@@ -36,10 +36,10 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         public CadColor()
         {
             Name = string.Empty;
-            Red = (byte)255;
-            Green = (byte)255;
-            Blue = (byte)255;
-            IndexByAci = (Int16)7;
+            Red = 255;
+            Green = 255;
+            Blue = 255;
+            IndexByAci = 7;
 
 
         }
