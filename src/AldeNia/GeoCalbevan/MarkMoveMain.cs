@@ -149,11 +149,11 @@ namespace AldeNia.GeoCalbevan
 						//Метод добавления найденных метки и отметочной точки в БД
 						GaldeRex.RM.AddMarkAndPointToDB(db, markType, markLayerName, markColor, markTextStyleName, markPointType, markPointLayerName, markPointColor, markPointBlockName, markPoint, markText, markPointPointPoint);
 						//Создание экземпляра ViewModel для вызова метода обновления датагрида в WPFPallete.View.MyCommandsWnd
-						WPFPallete.ViewModel.MyCommandsWndViewModel MyCommandsWnd = new WPFPallete.ViewModel.MyCommandsWndViewModel();
+						WPFPallete.ViewModel.MyCommandsWndViewModel myCommandsWndViewModel = new WPFPallete.ViewModel.MyCommandsWndViewModel();
 
 						// Обновление датагридов окона MyCommandsWnd
-						MyCommandsWnd.Mark = WPFPallete.Model.DataWorker.GetMark();					
-						MyCommandsWnd.Point = WPFPallete.Model.DataWorker.GetPoint();					
+						myCommandsWndViewModel.Mark = WPFPallete.Model.DataWorker.GetMark();					
+						myCommandsWndViewModel.Point = WPFPallete.Model.DataWorker.GetPoint();					
 					}
 
 					//Метод заполнения выбранного объекта меток точек
