@@ -1211,12 +1211,12 @@ namespace GaldeRex
             Point3d basePoint = dBPoint.Position;
             Point3d leftBottomP = new Point3d(basePoint.X - 0.15, basePoint.Y - 0.15, basePoint.Z);
             Point3d leftTopP = new Point3d(basePoint.X - 0.15, basePoint.Y + 0.15, basePoint.Z);
-            Point3d TopRightP = new Point3d(basePoint.X + 0.15, basePoint.Y - 0.15, basePoint.Z);
-            Point3d rightBottomP = new Point3d(basePoint.X + 0.15, basePoint.Y + 0.15, basePoint.Z);
+            Point3d rightBottomP = new Point3d(basePoint.X + 0.15, basePoint.Y - 0.15, basePoint.Z);
+            Point3d rightTopP = new Point3d(basePoint.X + 0.15, basePoint.Y + 0.15, basePoint.Z);
             ramPoints = new Point3dCollection();
             ramPoints.Add(leftTopP);
+            ramPoints.Add(rightTopP);
             ramPoints.Add(rightBottomP);
-            ramPoints.Add(TopRightP);
             ramPoints.Add(leftBottomP);
         }
        public static void RamObj(BlockReference block, out Point3dCollection ramPoints)
