@@ -41,8 +41,8 @@ namespace AldeNia.WPFPallete.Data
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
             string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var path2Dir = appData + "\\ZenteLixApp\\DB\\ZenteLixAppDB.db";
-            optionsBuilder.UseSqlite("Filename=" + path2Dir);
+            var dataBaseFilePath = appData + "\\ZenteLixApp\\DB\\ZenteLixAppDB.db";
+            optionsBuilder.UseSqlite("Filename=" + dataBaseFilePath);
         }
     }
 }
