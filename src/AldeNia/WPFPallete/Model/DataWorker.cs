@@ -173,7 +173,7 @@ namespace AldeNia.WPFPallete.Model
                     newCommand.ComandTitle = newComandTitle;
                     newCommand.CommandString = newCommandString;
 
-                    if (!allUserCommands.Any<UserCommand>(el => el == newCommand))
+                    if (!allUserCommands.Any<UserCommand>(el => el.Id != newCommand.Id && (el.ComandTitle == newComandTitle || el.CommandString == newCommandString)))
                     {
                         db.SaveChanges();
 
