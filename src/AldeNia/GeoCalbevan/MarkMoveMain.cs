@@ -352,6 +352,10 @@ namespace AldeNia.GeoCalbevan
 					{
 						detActualHeigth = double.Parse(valueString);
 					}
+					else
+					{
+						detActualHeigth = double.NaN;
+					}
 
 					//Условия проверки совпадающих точек в округе
 
@@ -441,7 +445,7 @@ namespace AldeNia.GeoCalbevan
 									{
 										//В округе может находится точка подписи точки,
 										//у которой координаты будут +- 0,01 метр
-										if (zOfMarkPointPoint == detActualHeigth - 0.01 || zOfMarkPointPoint == detActualHeigth + 0.01)
+										if (zOfMarkPointPoint == Math.Round(detActualHeigth - 0.01, 2) || zOfMarkPointPoint == Math.Round(detActualHeigth + 0.01, 2))
 										{
 											//атрибутируем найденые id точки в переменную отметки точки
 											markPointId = markPointIdCollection[areaIdCounter];
@@ -474,7 +478,7 @@ namespace AldeNia.GeoCalbevan
 									{
 										//В округе может находится точка подписи точки,
 										//у которой координаты будут +- 0,01 метр
-										if (zOfMarkPointPoint == detActualHeigth - 0.01 && dbBlockReference.Name == markPointBlockName || zOfMarkPointPoint == detActualHeigth + 0.01 && dbBlockReference.Name == markPointBlockName)
+										if (zOfMarkPointPoint == Math.Round(detActualHeigth - 0.01, 2) && dbBlockReference.Name == markPointBlockName || zOfMarkPointPoint == Math.Round(detActualHeigth + 0.01, 2) && dbBlockReference.Name == markPointBlockName)
 										{
 											//атрибутируем найденые id точки в переменную отметки точки
 											markPointId = markPointIdCollection[areaIdCounter];
