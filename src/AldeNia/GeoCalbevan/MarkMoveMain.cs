@@ -189,10 +189,10 @@ namespace AldeNia.GeoCalbevan
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Color, markColor.ColorIndex),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.TextStyleName, markTextStyleName),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Operator, "<NOT"),
-							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Color, "3"),
+							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Color, (short)3),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Operator, "NOT>"),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Operator, "<NOT"),
-							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Color, "1"),
+							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Color, (short)1),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Operator, "NOT>"),
 							new Teigha.DatabaseServices.TypedValue((int)Teigha.DatabaseServices.DxfCode.Operator, "AND>")
 				});
@@ -203,6 +203,7 @@ namespace AldeNia.GeoCalbevan
 				if (idResult.Status != HostMgd.EditorInput.PromptStatus.OK)
 				{
 					ed.WriteMessage("\nВыбранные объекты отработаны");
+					System.Windows.Forms.Application.RemoveMessageFilter(filter);
 					return;
 				}
 
@@ -1235,7 +1236,7 @@ namespace AldeNia.GeoCalbevan
 						if (filter.bCanceled == true)
 						{
 							//прекратить
-							pm.Stop();
+							pmm.Stop();
 							ed.WriteMessage("\nПроцесс прерван!");
 							//Интерфейс IMessageFilter обеспечивает один метод — PreFilterMessage, обрабатывающий сообщения перед их отправкой приложению или программе платформы .NET Framework,
 							//вызывающим метод DispatchMessage Win32. Поэтому метод PreFilterMessage должен обеспечивать обработку сообщений Windows,  на которые следует отреагировать
