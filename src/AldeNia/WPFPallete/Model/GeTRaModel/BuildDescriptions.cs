@@ -18,7 +18,7 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         private CadColor _color;
         [ForeignKey("CadColor")]
         public int CadColorID { get; set; } = 4;
-        public CadColor Color { get { return _color = DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
+        public CadColor Color { get { return _color ??= DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
 
         private double _height;
         public double Height { get { return _height; } set { _height = value; NotifyPropertyChanged(); } }

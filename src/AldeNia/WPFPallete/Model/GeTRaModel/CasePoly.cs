@@ -14,7 +14,7 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         private CadColor _color;
         [ForeignKey("CadColor")]
         public int CadColorID { get; set; } = 7;
-        public CadColor Color { get { return _color = DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
+        public CadColor Color { get { return _color ??= DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
 
         private string _linetype;
         public string Linetype { get { return _linetype; } set { _linetype = value; NotifyPropertyChanged(); } }

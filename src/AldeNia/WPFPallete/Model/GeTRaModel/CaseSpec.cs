@@ -16,7 +16,7 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         private CadColor _color;
         [ForeignKey("CadColor")]
         public int CadColorID { get; set; } = 8;
-        public CadColor Color { get { return _color = DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
+        public CadColor Color { get { return _color ??= DataWorker.GetCadColorById(CadColorID); } set { _color = value; NotifyPropertyChanged("Color"); } }
 
         private double _height;
         public double Height { get { return _height; } set { _height = value; NotifyPropertyChanged(); } }
@@ -33,7 +33,7 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         private CadColor _backgroundFillColor;
         [ForeignKey("BackgroundFillColor")]
         public int BackgroundFillCadColorID { get; set; } = 9;
-        public CadColor BackgroundFillColor { get { return _backgroundFillColor = DataWorker.GetCadColorById(BackgroundFillCadColorID); } set { _backgroundFillColor = value; NotifyPropertyChanged(); } }
+        public CadColor BackgroundFillColor { get { return _backgroundFillColor ??= DataWorker.GetCadColorById(BackgroundFillCadColorID); } set { _backgroundFillColor = value; NotifyPropertyChanged(); } }
 
         private double _backgroundScaleFactor;
         public double BackgroundScaleFactor { get { return _backgroundScaleFactor; } set { _backgroundScaleFactor = value; NotifyPropertyChanged(); } }

@@ -38,7 +38,7 @@ namespace AldeNia.WPFPallete.Model.GeTRaModel
         {
             get
             {
-                return _color = DataWorker.GetCadColorById(CadColorID);
+                return _color ??= DataWorker.GetCadColorById(CadColorID);
             }
             set
             {
