@@ -604,7 +604,8 @@ namespace GaldeRex
                     polyline = polyExample.ObjectId.GetObject(OpenMode.ForRead) as Curve;
                     casePoly.Layer = polyline.Layer;
                     casePoly.Linetype = polyline.Linetype;
-                    casePoly.LineWeight = Math.Round((double)((int)polyline.LineWeight)/100,2).ToString("0.00");
+                    casePoly.LineWeight = polyline.LineWeight == LineWeight.ByBlock ? "ПоБлоку" : polyline.LineWeight == LineWeight.ByLayer ? "ПоСлою" : polyline.LineWeight == LineWeight.ByLineWeightDefault ? "По умолчанию"
+                        : Math.Round((double)((int)polyline.LineWeight)/100,2).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
                     casePoly.LinetypeScale = polyline.LinetypeScale;
                 }
                 bfcColorName = CadColorNameRussification(polyline.Color);
