@@ -2708,7 +2708,7 @@ namespace GaldeRex
             }
             if (textOrMtextResult.ObjectId.ObjectClass.DxfName != "TEXT" && textOrMtextResult.ObjectId.ObjectClass.DxfName != "MTEXT")
             {
-                while (textOrMtextResult.ObjectId.ObjectClass.DxfName != "TEXT" && textOrMtextResult.ObjectId.ObjectClass.DxfName != "MTEXT" && textOrMtextResult.ObjectId.ObjectClass.DxfName != null)
+                while (textOrMtextResult.ObjectId.ObjectClass?.DxfName != "TEXT" && textOrMtextResult.ObjectId.ObjectClass?.DxfName != "MTEXT" && textOrMtextResult.ObjectId.ObjectClass?.DxfName != null)
                 {
                     if (textOrMtextResult.Status == PromptStatus.Cancel)
                     {
