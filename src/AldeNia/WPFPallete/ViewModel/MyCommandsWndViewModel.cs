@@ -1117,14 +1117,14 @@ namespace AldeNia.WPFPallete.ViewModel
         private static ObservableCollection<string> _allTextStyleNames = RM.TakeAllTextStyles();
         private static ObservableCollection<string> _allLinetypes = RM.TakeAllLinetypes();
         private static ObservableCollection<string> _allLayers = RM.TakeAllLayers();
+        public static event EventHandler<System.ComponentModel.PropertyChangedEventArgs> StaticPropertyChanged;
         public static ObservableCollection<string> AllTextStyleNames
         {
             get => _allTextStyleNames;
             set
             {
                 _allTextStyleNames = value;
-                BasicViewModel viewModel = new();
-                viewModel.NotifyPropertyChanged("AllTextStyleNames");
+                StaticPropertyChanged?.Invoke(null, new System.ComponentModel.PropertyChangedEventArgs("AllTextStyleNames"));
             }
         }
 
@@ -1139,8 +1139,7 @@ namespace AldeNia.WPFPallete.ViewModel
             set
             {
                 _allLinetypes = value;
-                BasicViewModel viewModel = new();
-                viewModel.NotifyPropertyChanged("AllLinetypes");
+                StaticPropertyChanged?.Invoke(null, new System.ComponentModel.PropertyChangedEventArgs("AllLinetypes"));
             }
         }
 
@@ -1150,8 +1149,7 @@ namespace AldeNia.WPFPallete.ViewModel
             set
             {
                 _allLayers = value;
-                BasicViewModel viewModel = new();
-                viewModel.NotifyPropertyChanged("AllLayers");
+                StaticPropertyChanged?.Invoke(null, new System.ComponentModel.PropertyChangedEventArgs("AllLayers"));
             }
         }
         
